@@ -25,3 +25,90 @@ public class FactionRoomData{
     public int enable;
     public string beginTime;
 }
+
+/// <summary>
+/// The faction battle screen and its start: it sets up the pages, fetches the player's battle
+/// info (phase, team, site, map) and pools the PK log rows of the pages.
+/// </summary>
+public class FactionBattleUI : MonoBehaviour
+{
+    public static FactionBattleUI instance;
+    public static FactionBattlePhase CurrentPhase;
+    public static FactionBattleMyInfo FBMyInfo = new FactionBattleMyInfo();
+
+    public FactionBattleTeamApplyPage teamApplyPage;
+    public FactionBattleTroopDetailPage troopDetailPage;
+    public Transform recycle;
+
+    public FactionBattleMap FctBattleMap = new FactionBattleMap();
+
+    private GameObject pkLogItemPrefab;
+    private System.Collections.Generic.List<AttackCityProgressItem> pkLogItems = new System.Collections.Generic.List<AttackCityProgressItem>();
+    private System.Collections.Generic.Queue<AttackCityProgressItem> recycledPKLogItems = new System.Collections.Generic.Queue<AttackCityProgressItem>();
+
+    void Start()
+    {
+        instance = this;
+        pkLogItemPrefab = Resources.Load("Prefab/AttackCityProgressItem") as GameObject;
+        recycle.gameObject.SetActive(false);
+        teamApplyPage.Init();
+        troopDetailPage.Init();
+        NetworkManager.GetFactionBattleInfo(Player.WorldOrStateFactionBattle, GetFactionBattleInfoFinish);
+    }
+
+    private void GetFactionBattleInfoFinish(JsonObject data)
+    {
+        int code = System.Convert.ToInt32(data["code"]);
+        Debug.Log(string.Format("GetFactionBattleInfoFinish --------------- with code:{0} data:{1}", code, data));
+        if (NetworkManager.CODE_OK == code)
+        {
+            CurrentPhase = (FactionBattlePhase)System.Convert.ToInt32(data["phase"]);
+            FactionBattleMyInfo info = new FactionBattleMyInfo();
+            info.sitePosX = System.Convert.ToInt32(data["sitePosX"]);
+            info.sitePosY = System.Convert.ToInt32(data["sitePosY"]);
+            foreach (JsonObject jo in data["members"] as JsonArray)
+            {
+                FactionBattleTeamMember member = new FactionBattleTeamMember();
+                member.uid = jo["uid"].ToString();
+                member.serverid = System.Convert.ToInt32(jo["serverid"]);
+                member.nick = jo["nick"].ToString();
+                member.power = System.Convert.ToInt32(jo["power"]);
+                member.icon = System.Convert.ToInt32(jo["icon"]);
+                member.alive = System.Convert.ToBoolean(jo["alive"]);
+                member.revive = System.Convert.ToBoolean(jo["revive"]);
+                info.members.Add(member);
+            }
+            FBMyInfo = info;
+            foreach (JsonObject jo in data["map"] as JsonArray)
+            {
+                FctBattleMap.GetMapCell(System.Convert.ToInt32(jo["x"]), System.Convert.ToInt32(jo["y"])).strongholdType = System.Convert.ToInt32(jo["strongholdType"]);
+            }
+        }
+    }
+
+    public static void RemoveAllPKLogItems()
+    {
+        foreach (AttackCityProgressItem item in instance.pkLogItems)
+        {
+            item.transform.parent = instance.recycle;
+            instance.recycledPKLogItems.Enqueue(item);
+        }
+        instance.pkLogItems.Clear();
+    }
+
+    public static AttackCityProgressItem AddPKLogItem(UIGrid parent)
+    {
+        AttackCityProgressItem item;
+        if (instance.recycledPKLogItems.Count > 0)
+        {
+            item = instance.recycledPKLogItems.Dequeue();
+            item.transform.parent = parent.transform;
+        }
+        else
+        {
+            item = NGUITools.AddChild(parent.gameObject, instance.pkLogItemPrefab).GetComponent<AttackCityProgressItem>();
+        }
+        instance.pkLogItems.Add(item);
+        return item;
+    }
+}

@@ -1,0 +1,7 @@
+public static class LocalizationTool
+{
+    public static string GetText(string key)
+    {
+        return TextManager.GetText(key);
+    }
+}

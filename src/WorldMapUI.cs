@@ -1,0 +1,51 @@
+using SimpleJson;
+using UnityEngine;
+
+/// <summary>
+/// World map page: shows the attack-city phase and reward text, and opens a city's attack-city
+/// page when the city is clicked.
+/// </summary>
+public class WorldMapUI : BaseUI
+{
+    public UILabel acStateLabel;
+    public UILabel attackCityRewardLabel;
+
+    public int CurrentStateId { get; set; }
+
+    public void RefreshACState()
+    {
+        acStateLabel.text = UISystem.Instance.attackCityUI.GetACStateStr();
+    }
+
+    public void SetAttackCityRewardText(string text)
+    {
+        attackCityRewardLabel.text = text;
+    }
+
+    public void EnterFromAttackCity()
+    {
+        SetPageVisible(true);
+    }
+
+    /// <summary>
+    /// The attack-city page is set up on the first click; it opens once the city summary arrives,
+    /// in place of the main, city and world-map pages.
+    /// </summary>
+    public void CityOnClick(int cityNo)
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        AttackCityUI attackCityUI = UISystem.Instance.attackCityUI;
+        if (!attackCityUI.IsInited)
+        {
+            attackCityUI.Init();
+        }
+        NetworkManager.GetCitySummery(cityNo, Player.Family != null && Player.Family.OwnCityList.Contains(cityNo), delegate(JsonObject data)
+        {
+            CitySummary.GetCitySummeryFinish(data);
+            UISystem.Instance.mainUI.SetPageVisible(false);
+            UISystem.Instance.cityUI.SetPageVisible(false);
+            SetPageVisible(false);
+            attackCityUI.ShowPage(cityNo);
+        }, 0, 0);
+    }
+}

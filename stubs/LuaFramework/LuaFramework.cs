@@ -1,0 +1,2 @@
+// Stand-in for the LuaFramework scripting library: the game only imports its namespace.
+namespace LuaFramework { }

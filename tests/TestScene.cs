@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine is one shared state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Test helper: a fresh engine, the server replies of stubs/GameServer/replies.json with the given
+/// ones over them (route, reply JSON, route, reply JSON ...), the game's scene root, run until idle.
+/// </summary>
+public static class TestScene
+{
+    public static GameObject Start(params string[] routeReplies)
+    {
+        EngineHost.Reset();
+        GameServer.LoadReplies(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies.json")));
+        for (int i = 0; i + 1 < routeReplies.Length; i += 2)
+        {
+            GameServer.SetReply(routeReplies[i], routeReplies[i + 1]);
+        }
+        GameObject root = EngineHost.CreateSceneRoot();
+        EngineHost.RunUntilIdle();
+        return root;
+    }
+}
