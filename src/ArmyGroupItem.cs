@@ -52,8 +52,8 @@ public class ArmyGroupItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Selecting gives the soldier the smallest battle position not yet used (1, 2, ...); a second
-    /// click takes it away again.
+    /// Selecting gives the soldier the next battle position (GameSystem.attackCityArmyBattlePos,
+    /// the highest one given so far, plus 1); a second click takes it away again.
     /// </summary>
     public void SelectOnClick()
     {
@@ -64,12 +64,7 @@ public class ArmyGroupItem : MonoBehaviour
         }
         else
         {
-            int pos = 1;
-            while (GameSystem.NewPkSoldiers.ContainsValue(pos))
-            {
-                pos++;
-            }
-            GameSystem.NewPkSoldiers.Add(soldier.Id, pos);
+            GameSystem.NewPkSoldiers.Add(soldier.Id, ++GameSystem.attackCityArmyBattlePos);
             SoldierStorage.IsSelected = true;
         }
         AttackCityUI.instance.UpdateSaveDialogStateForPkArmys();

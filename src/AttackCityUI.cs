@@ -1083,7 +1083,7 @@ public class AttackCityUI : BaseUI
             totalDefenceFightForceLabel.text = acProgressTotalDefPower.ToString();
             totalAttackFightForceLabel.text = acProgressTotalAtkPower.ToString();
 
-            RefreshProgressFightForce(acPlayIndex);
+            RefreshProgressFightForce(acProgressDatas.Count);
 
             defenceArmyPos.x = ARMY_INIT_POS_X;
             defenceArmy.transform.localPosition = defenceArmyPos;
@@ -1233,7 +1233,7 @@ public class AttackCityUI : BaseUI
             }
 
             RefreshProgressFightForce(acPlayIndex);
-            CitySummary.Instance.RefreshLogs(acPlayIndex);
+            CitySummary.Instance.RefreshLogs(acPlayIndex + 1);
 
             acPlayIndex++;
             if (acPlayIndex < acProgressDatas.Count)
@@ -1663,12 +1663,12 @@ public class AttackCityUI : BaseUI
     }
 
     /// <summary>
-    /// Gate ids above InnerCity index the per-gate totals. The defence total is shown only for the
+    /// Gate ids below InnerCity index the per-gate totals. The defence total is shown only for the
     /// player's own city, and -1 leaves the previous label text in place.
     /// </summary>
     private void RefreshArmyPageFightForce()
     {
-        if (chosenGateId > GateId.InnerCity)
+        if (chosenGateId < GateId.InnerCity)
         {
             if (attackerTotalFightForce[(int)chosenGateId] != -1)
             {

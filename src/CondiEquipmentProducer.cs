@@ -30,8 +30,14 @@ public class CondiEquipmentProducer
     /// </summary>
     public int CondiCanProducedCount {
         get {
-            return 0;
-            
+            // How many more the resources left allow, by the rule that caps CondiProduce; nothing is
+            // reserved, and it is 0 while nothing is taken.
+            int count = consumingResourceList.Count > 0 ? int.MaxValue : 0;
+            for (int i = 0; i < consumingResourceList.Count; i++)
+            {
+                count = Math.Min(count, (GameSystem.Resources[consumingResourceList[i].resourceId].ResourceCount - consumingResourceList[i].condiConsumedCount) / consumingResourceList[i].rate);
+            }
+            return count;
         }
     }
     /// <summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Row of a faction battle team list: an apply (with the agree button) or a team member (dead
-/// mask, revive button and revived sprite, tactic inspiration).
+/// mask, revive button showing whether the member was revived, tactic inspiration).
 /// </summary>
 public class FactionBattleTeamApplyItem : MonoBehaviour
 {
@@ -17,7 +17,6 @@ public class FactionBattleTeamApplyItem : MonoBehaviour
     public UILabel powerLabel;
     public UILabel trickInspireTotalLabel;
     public UILabel trickUpLabel;
-    public UISprite revivedSprite;
     public HeadIconForScaleItem headIconItem;
 
     public string uid;
@@ -27,7 +26,7 @@ public class FactionBattleTeamApplyItem : MonoBehaviour
 
     public bool Revived
     {
-        set { revivedSprite.spriteName = value ? "fb_revived" : string.Empty; }
+        set { buttonRevive.GetComponent<UISprite>().spriteName = value ? "fb_revived" : string.Empty; }
     }
 
     public int InspireTotal

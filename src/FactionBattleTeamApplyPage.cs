@@ -116,8 +116,8 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
 		{
 			FactionBattleTeamApplyItem applyItem = AddFactionBattleItem();
 
-            // This inner loop runs over every member, so it ends up assigning the last member's
-            // revive flag to every row.
+            // The revive button is set the same for every row; the revived mark is the row's own
+            // member's.
             foreach (var pos in FactionBattleUI.FBMyInfo.members)
             {
                 if (FactionBattleUI.instance.FctBattleMap.GetMapCell(FactionBattleUI.FBMyInfo.sitePosX, FactionBattleUI.FBMyInfo.sitePosY).strongholdType == 3)
@@ -128,7 +128,7 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
                 {
                     applyItem.buttonRevive.SetActive(false);
                 }
-                applyItem.Revived = pos.revive;
+                applyItem.Revived = member.revive;
             }
 
 			applyItem.ShowAgree(false);
@@ -265,9 +265,8 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
     public FactionBattleTeamApplyItem AddFactionBattleItem()
     {
         FactionBattleTeamApplyItem troopItem;
-        // The queue is used only while it holds more than one item. With exactly one item queued,
-        // a new child is still instantiated and the queued item stays parked under recycle.
-        if (recycledTroopItemQueue.Count > 1)
+        // A queued item is reused before a new child is instantiated.
+        if (recycledTroopItemQueue.Count > 0)
         {
             troopItem = recycledTroopItemQueue.Dequeue();
             troopItem.transform.parent = teamList.transform;
@@ -281,8 +280,7 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
         troopItem.trickInspireTotalLabel.gameObject.SetActive(false);
         troopItem.trickUpLabel.gameObject.SetActive(false);
         troopItem.buttonRevive.SetActive(false);
-        // The Contains check stops an item that is already listed from being added twice, because
-        // RemoveFactionBattleTeamApplyItem queues an item without taking it out of teamItemList.
+        // The Contains check stops an item that is already listed from being added twice.
         if (!teamItemList.Contains(troopItem))
         {
             teamItemList.Add(troopItem);
@@ -296,11 +294,11 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
         {
             if (item.uid == uid)
             {
-                // The matching item goes to the recycle queue and under the recycle transform, but
-                // it remains in teamItemList until RemoveAllFactionBattleTeamApplyItems clears the
-                // list. Only the first item whose uid matches is handled.
+                // The matching item leaves teamItemList for the recycle queue and the recycle
+                // transform. Only the first item whose uid matches is handled.
                 recycledTroopItemQueue.Enqueue(item);
                 item.transform.parent = recycle;
+                teamItemList.Remove(item);
                 break;
             }
         }
@@ -543,17 +541,11 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
     public void AddFactionTrickItem(int propId, JsonObject itemObj = null)
     {
         FactionBattleTrickItem trickBagItem;
-        // A recycled item is reused as it is. Its TrickPropId, sprite and name are not reassigned
-        // here, so it keeps the prop id it had before it was recycled.
-        if (recycledTrickItemQueue.Count > 0)
+        // A recycled item is reused before a new one is made, and gets the same setting below.
+        if (fbTrickSummaryGrid.transform.FindChild(propId.ToString()) == false)
         {
-            trickBagItem = recycledTrickItemQueue.Dequeue();
-            trickBagItem.transform.parent = fbTrickSummaryGrid.transform;
-            trickPropItemList.Add(trickBagItem);
-        }
-        else if (fbTrickSummaryGrid.transform.FindChild(propId.ToString()) == false)
-        {
-            GameObject item = NGUITools.AddChild(fbTrickSummaryGrid.gameObject, fbTrickItemPrefab);
+            GameObject item = recycledTrickItemQueue.Count > 0 ? recycledTrickItemQueue.Dequeue().gameObject : NGUITools.AddChild(fbTrickSummaryGrid.gameObject, fbTrickItemPrefab);
+            item.transform.parent = fbTrickSummaryGrid.transform;
             trickBagItem = item.GetComponent<FactionBattleTrickItem>();        
             // The GameObject is named after propId so that the FindChild check above can find this
             // child later.

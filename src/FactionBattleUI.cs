@@ -51,6 +51,8 @@ public class FactionBattleUI : MonoBehaviour
         instance = this;
         pkLogItemPrefab = Resources.Load("Prefab/AttackCityProgressItem") as GameObject;
         recycle.gameObject.SetActive(false);
+        teamApplyPage.recycle.gameObject.SetActive(false);
+        troopDetailPage.recycle.gameObject.SetActive(false);
         teamApplyPage.Init();
         troopDetailPage.Init();
         NetworkManager.GetFactionBattleInfo(Player.WorldOrStateFactionBattle, GetFactionBattleInfoFinish);

@@ -95,6 +95,8 @@ public class GameSystem : MonoBehaviour
                 Props[(PropId)Convert.ToInt32(entry.Key)].PropCount = Convert.ToInt32(entry.Value);
             }
             City.CityLevel = Convert.ToInt32(data["cityLevel"]);
+            // The attack-city page fetches the saved siege troop when it is first set up.
+            UISystem.Instance.attackCityUI.NeedGetArmyInfo = true;
         }
     }
 

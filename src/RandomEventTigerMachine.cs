@@ -274,6 +274,7 @@ public class RandomEventTigerMachine : MonoBehaviour
 
     public void StartRoll(ResourceId[] slotResults, float runTime)
     {
+        gameObject.SetActive(true);
         transform.localScale = Vector3.one;
         int slotIndex = 0;
         foreach (UIScrollView scrollView in slotScrollViews)
