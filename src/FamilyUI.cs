@@ -1,5 +1,3 @@
-using SimpleJson;
-
 /// <summary>
 /// Family page. Declaring war is the family owner's right (position 1). A city the family holds
 /// opens its attack-city view over this page once the city summary arrives.
@@ -13,15 +11,9 @@ public class FamilyUI : BaseUI
 
     public void OwnCityOnClick(int cityNo)
     {
-        AttackCityUI attackCityUI = UISystem.Instance.attackCityUI;
-        if (!attackCityUI.IsInited)
+        WorldMapUI.OpenAttackCity(cityNo, true, delegate
         {
-            attackCityUI.Init();
-        }
-        NetworkManager.GetCitySummery(cityNo, true, delegate(JsonObject data)
-        {
-            CitySummary.GetCitySummeryFinish(data);
-            attackCityUI.ShowPageForFamilyUsed(cityNo);
-        }, 0, 0);
+            UISystem.Instance.attackCityUI.ShowPageForFamilyUsed(cityNo);
+        });
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using SimpleJson;
 using UnityEngine;
 
@@ -28,24 +29,35 @@ public class WorldMapUI : BaseUI
     }
 
     /// <summary>
-    /// The attack-city page is set up on the first click; it opens once the city summary arrives,
-    /// in place of the main, city and world-map pages.
+    /// The attack-city page opens once the city summary arrives, in place of the main, city and
+    /// world-map pages.
     /// </summary>
     public void CityOnClick(int cityNo)
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        OpenAttackCity(cityNo, Player.Family != null && Player.Family.OwnCityList.Contains(cityNo), delegate
+        {
+            UISystem.Instance.mainUI.SetPageVisible(false);
+            UISystem.Instance.cityUI.SetPageVisible(false);
+            SetPageVisible(false);
+            UISystem.Instance.attackCityUI.ShowPage(cityNo);
+        });
+    }
+
+    /// <summary>
+    /// Sets the attack-city page up on first use, asks for the city summary, then shows the page.
+    /// </summary>
+    public static void OpenAttackCity(int cityNo, bool ownCity, Action show)
+    {
         AttackCityUI attackCityUI = UISystem.Instance.attackCityUI;
         if (!attackCityUI.IsInited)
         {
             attackCityUI.Init();
         }
-        NetworkManager.GetCitySummery(cityNo, Player.Family != null && Player.Family.OwnCityList.Contains(cityNo), delegate(JsonObject data)
+        NetworkManager.GetCitySummery(cityNo, ownCity, delegate(JsonObject data)
         {
             CitySummary.GetCitySummeryFinish(data);
-            UISystem.Instance.mainUI.SetPageVisible(false);
-            UISystem.Instance.cityUI.SetPageVisible(false);
-            SetPageVisible(false);
-            attackCityUI.ShowPage(cityNo);
+            show();
         }, 0, 0);
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using SimpleJson;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Attack city before the war (AC1-AC9), started from the world map's city click as a player does.
 public class AttackCityPreWarTests
@@ -11,11 +12,6 @@ public class AttackCityPreWarTests
     static AttackCityUI UI
     {
         get { return UISystem.Instance.attackCityUI; }
-    }
-
-    static string J(string s)
-    {
-        return s.Replace('\'', '"');
     }
 
     const string Enemy = "'position':1,'cities':[1]";
@@ -60,25 +56,6 @@ public class AttackCityPreWarTests
         TestScene.Start(new[] { "Login", login, "GetCitySummery", summary }.Concat(replies).ToArray());
         Run("WorldMapUI.CityOnClick 2", "ConfirmDialog.YesOnClick");
         return UI;
-    }
-
-    static void Run(params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            EngineHost.Execute(c);
-        }
-    }
-
-    static JsonObject Sent(string route)
-    {
-        return GameServer.Sent.LastOrDefault(p => p.Key == route).Value;
-    }
-
-    static string Dialog()
-    {
-        ConfirmDialog d = UISystem.Instance.confirmDialog;
-        return d.gameObject.activeSelf ? d.textLabel.text : null;
     }
 
     static int OnScreen(GameObject[] flags)

@@ -2,6 +2,7 @@ using System.Linq;
 using SimpleJson;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Attack city AC10-AC18 (force fight, attacking a troop, recall, the battle replay, ranking, daily
 // reward, the family's city view, leaving, hero group), started as a player does: the world map's
@@ -15,35 +16,11 @@ public class AttackCityWarTests
         get { return UISystem.Instance.attackCityUI; }
     }
 
-    static string J(string s)
-    {
-        return s.Replace('\'', '"');
-    }
-
     static AttackCityUI Open(int phase, params string[] replies)
     {
         TestScene.Start(new[] { "GetAttackCityState", "{\"code\":0,\"phase\":" + phase + "}" }.Concat(replies.Select(J)).ToArray());
         Run("WorldMapUI.CityOnClick 1", "ConfirmDialog.YesOnClick");
         return UI;
-    }
-
-    static void Run(params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            EngineHost.Execute(c);
-        }
-    }
-
-    static JsonObject Sent(string route)
-    {
-        return GameServer.Sent.LastOrDefault(p => p.Key == route).Value;
-    }
-
-    static string Dialog()
-    {
-        ConfirmDialog d = UISystem.Instance.confirmDialog;
-        return d.gameObject.activeSelf ? d.textLabel.text : null;
     }
 
     static AttackCityArmyItem Card(int troopId)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using SimpleJson;
 using UnityEngine;
 using Xunit;
 
@@ -23,5 +25,31 @@ public static class TestScene
         GameObject root = EngineHost.CreateSceneRoot();
         EngineHost.RunUntilIdle();
         return root;
+    }
+
+    // Single quotes stand for double quotes in the tests' inline JSON.
+    public static string J(string s)
+    {
+        return s.Replace('\'', '"');
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string c in commands)
+        {
+            EngineHost.Execute(c);
+        }
+    }
+
+    public static JsonObject Sent(string route)
+    {
+        return GameServer.Sent.LastOrDefault(p => p.Key == route).Value;
+    }
+
+    // The confirm dialog's text while it is shown, else null.
+    public static string Dialog()
+    {
+        ConfirmDialog d = UISystem.Instance.confirmDialog;
+        return d.gameObject.activeSelf ? d.textLabel.text : null;
     }
 }
