@@ -21,7 +21,7 @@ namespace UnityEngine
         static HashSet<Type> filling = new HashSet<Type>();
         static List<Behaviour> waking = new List<Behaviour>();
         static Dictionary<Tuple<Type, string>, MethodInfo> messages = new Dictionary<Tuple<Type, string>, MethodInfo>();
-        static readonly string[] shown = { "text", "spriteName", "alpha", "mainTexture", "Press" };
+        static readonly string[] shown = { "text", "spriteName", "alpha", "mainTexture", "Press", "clipOffset" };
 
         // The start: args[0] is the replies file; then one command a line from standard input.
         public static int Main(string[] args)
@@ -228,6 +228,7 @@ namespace UnityEngine
                     else if (v is float && (float)v != 1f) { sb.Append(" alpha:" + ((float)v).ToString("0.##", CultureInfo.InvariantCulture)); }
                     else if (v is bool) { sb.Append((bool)v ? " pressed" : " unpressed"); }
                     else if (v is Object && (Object)v) { sb.Append(" texture:" + ((Object)v).name); }
+                    else if (v is Vector2 && ((Vector2)v).y != 0f) { sb.Append(" scrolled:" + ((Vector2)v).y.ToString("0.#", CultureInfo.InvariantCulture)); }
                 }
             }
             return sb.ToString();
