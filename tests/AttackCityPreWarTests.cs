@@ -7,13 +7,6 @@ using static TestScene;
 // Attack city before the war (AC1-AC9), started from the world map's city click as a player does.
 public class AttackCityPreWarTests
 {
-    const long T0 = 1700000000000;
-
-    static AttackCityUI UI
-    {
-        get { return UISystem.Instance.attackCityUI; }
-    }
-
     const string Enemy = "'position':1,'cities':[1]";
 
     static string Login(string family, int tokens, string open = "[1,2]")

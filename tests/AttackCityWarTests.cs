@@ -9,13 +9,6 @@ using static TestScene;
 // city click (city 1, an enemy city of the login in replies.json), then the page's own buttons.
 public class AttackCityWarTests
 {
-    const long T0 = 1700000000000;
-
-    static AttackCityUI UI
-    {
-        get { return UISystem.Instance.attackCityUI; }
-    }
-
     static AttackCityUI Open(int phase, params string[] replies)
     {
         TestScene.Start(new[] { "GetAttackCityState", "{\"code\":0,\"phase\":" + phase + "}" }.Concat(replies.Select(J)).ToArray());

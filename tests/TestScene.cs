@@ -27,6 +27,14 @@ public static class TestScene
         return root;
     }
 
+    // The login's server time in replies.json (ms).
+    public const long T0 = 1700000000000;
+
+    public static AttackCityUI UI
+    {
+        get { return UISystem.Instance.attackCityUI; }
+    }
+
     // Single quotes stand for double quotes in the tests' inline JSON.
     public static string J(string s)
     {
