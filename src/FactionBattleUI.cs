@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using SimpleJson;
 using UnityEngine;
 
@@ -43,8 +45,8 @@ public class FactionBattleUI : MonoBehaviour
     public FactionBattleMap FctBattleMap = new FactionBattleMap();
 
     private GameObject pkLogItemPrefab;
-    private System.Collections.Generic.List<AttackCityProgressItem> pkLogItems = new System.Collections.Generic.List<AttackCityProgressItem>();
-    private System.Collections.Generic.Queue<AttackCityProgressItem> recycledPKLogItems = new System.Collections.Generic.Queue<AttackCityProgressItem>();
+    private List<AttackCityProgressItem> pkLogItems = new List<AttackCityProgressItem>();
+    private Queue<AttackCityProgressItem> recycledPKLogItems = new Queue<AttackCityProgressItem>();
 
     void Start()
     {
@@ -60,30 +62,30 @@ public class FactionBattleUI : MonoBehaviour
 
     private void GetFactionBattleInfoFinish(JsonObject data)
     {
-        int code = System.Convert.ToInt32(data["code"]);
+        int code = Convert.ToInt32(data["code"]);
         Debug.Log(string.Format("GetFactionBattleInfoFinish --------------- with code:{0} data:{1}", code, data));
         if (NetworkManager.CODE_OK == code)
         {
-            CurrentPhase = (FactionBattlePhase)System.Convert.ToInt32(data["phase"]);
+            CurrentPhase = (FactionBattlePhase)Convert.ToInt32(data["phase"]);
             FactionBattleMyInfo info = new FactionBattleMyInfo();
-            info.sitePosX = System.Convert.ToInt32(data["sitePosX"]);
-            info.sitePosY = System.Convert.ToInt32(data["sitePosY"]);
+            info.sitePosX = Convert.ToInt32(data["sitePosX"]);
+            info.sitePosY = Convert.ToInt32(data["sitePosY"]);
             foreach (JsonObject jo in data["members"] as JsonArray)
             {
                 FactionBattleTeamMember member = new FactionBattleTeamMember();
                 member.uid = jo["uid"].ToString();
-                member.serverid = System.Convert.ToInt32(jo["serverid"]);
+                member.serverid = Convert.ToInt32(jo["serverid"]);
                 member.nick = jo["nick"].ToString();
-                member.power = System.Convert.ToInt32(jo["power"]);
-                member.icon = System.Convert.ToInt32(jo["icon"]);
-                member.alive = System.Convert.ToBoolean(jo["alive"]);
-                member.revive = System.Convert.ToBoolean(jo["revive"]);
+                member.power = Convert.ToInt32(jo["power"]);
+                member.icon = Convert.ToInt32(jo["icon"]);
+                member.alive = Convert.ToBoolean(jo["alive"]);
+                member.revive = Convert.ToBoolean(jo["revive"]);
                 info.members.Add(member);
             }
             FBMyInfo = info;
             foreach (JsonObject jo in data["map"] as JsonArray)
             {
-                FctBattleMap.GetMapCell(System.Convert.ToInt32(jo["x"]), System.Convert.ToInt32(jo["y"])).strongholdType = System.Convert.ToInt32(jo["strongholdType"]);
+                FctBattleMap.GetMapCell(Convert.ToInt32(jo["x"]), Convert.ToInt32(jo["y"])).strongholdType = Convert.ToInt32(jo["strongholdType"]);
             }
         }
     }

@@ -7,6 +7,11 @@ public class MarketUI : BaseUI
 {
     public GameObject freeRefreshMark;
 
+    void Awake()
+    {
+        freeRefreshMark.SetActive(false);
+    }
+
     public void ReadyToRefreshShopFreely(bool ready)
     {
         freeRefreshMark.SetActive(ready);

@@ -45,7 +45,8 @@ public class WorldMapUI : BaseUI
     }
 
     /// <summary>
-    /// Sets the attack-city page up on first use, asks for the city summary, then shows the page.
+    /// Sets the attack-city page up on first use, asks for the city summary, then shows the page
+    /// only when the summary came back OK.
     /// </summary>
     public static void OpenAttackCity(int cityNo, bool ownCity, Action show)
     {
@@ -57,7 +58,10 @@ public class WorldMapUI : BaseUI
         NetworkManager.GetCitySummery(cityNo, ownCity, delegate(JsonObject data)
         {
             CitySummary.GetCitySummeryFinish(data);
-            show();
+            if (NetworkManager.CODE_OK == Convert.ToInt32(data["code"]))
+            {
+                show();
+            }
         }, 0, 0);
     }
 }

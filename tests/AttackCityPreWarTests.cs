@@ -76,8 +76,14 @@ public class AttackCityPreWarTests
     [Fact]
     public void CityClickOpensThePageWithOwnerPhaseFamiliesFlagsAndButtons()
     {
-        AttackCityUI ui = Open(false, "{'serverid':3,'familyid':31,'name':'Blue Hawks'},{'serverid':4,'familyid':41,'name':'Gold Cranes'},{'serverid':5,'familyid':51,'name':'Jade Snakes'}");
+        // The first summary fails: the page stays closed over the world map.
+        string summary = Summary("{'serverid':3,'familyid':31,'name':'Blue Hawks'},{'serverid':4,'familyid':41,'name':'Gold Cranes'},{'serverid':5,'familyid':51,'name':'Jade Snakes'}");
+        TestScene.Start("Login", Login(Enemy, 5), "GetCitySummery", "[{\"code\":9}," + summary + "]");
         Run("WorldMapUI.CityOnClick 2");
+        Assert.False(UI.IsVisible);
+        Assert.True(UISystem.Instance.worldMapUI.IsVisible);
+        Run("WorldMapUI.CityOnClick 2", "ConfirmDialog.YesOnClick", "WorldMapUI.CityOnClick 2");
+        AttackCityUI ui = UI;
         Assert.True(ui.IsVisible);
         Assert.Single(GameServer.Sent, p => p.Key == "GetAttackCityState");
         Assert.Equal("Xuchang", ui.cityNameLabel.text);

@@ -286,11 +286,13 @@ public class AttackCityWarTests
         Assert.False(UISystem.Instance.rewardDialog.gameObject.activeSelf);
     }
 
-    // The family page opens its own city over itself: the world map stays.
+    // The family page opens its own city over itself once the summary is OK: the world map stays.
     [Fact]
     public void FamilyCityViewOpensOverTheFamilyPageAndCloses()
     {
-        TestScene.Start("GetCitySummery", J(Summary(2)));
+        TestScene.Start("GetCitySummery", J("[{'code':9}," + Summary(2) + "]"));
+        Run("FamilyUI.OwnCityOnClick 2");
+        Assert.False(UI.IsVisible);
         Run("FamilyUI.OwnCityOnClick 2");
         AttackCityUI ui = UI;
         Assert.True(ui.IsVisible && ui.cityPage.activeSelf);

@@ -206,7 +206,7 @@ public class RandomEventAndWidgetTests
     public void ShopDiscountMarksTheMarket()
     {
         RandomEventItem card = Card();
-        Assert.False(UISystem.Instance.cityUI.marketDot.activeSelf);
+        Assert.False(UISystem.Instance.cityUI.marketDot.activeSelf || UISystem.Instance.marketUI.freeRefreshMark.activeSelf);
         Show(card, new RandomEvent { type = RandomEventType.ShopDiscount });
         Assert.Equal("resource_904", card.resourceSprite.spriteName);
         AssertOneOf(card.eventLabel.text, "The market has a discount!", "Traders lower their prices.");
