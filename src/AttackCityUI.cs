@@ -3144,7 +3144,7 @@ public class AttackCityUI : BaseUI
                 selfRankInfo3.gameObject.SetActive(true);
                 selfRankInfo1.text = string.Format(TextManager.GetText("ac_reward_self_info_1"), selfRankData.kill, selfRankData.rank);
                 selfRankInfo2.text = string.Format(TextManager.GetText("ac_reward_self_info_2"), selfRankData.kill, GetACRankReward(selfRankData.rank));
-                if (koRankingData.playerId == Player.UID)
+                if (koRankingData.koUid != 0 && koRankingData.playerId == Player.UID)
                 {
                     selfRankInfo3.gameObject.SetActive(true);
                     selfRankInfo3.text = string.Format(TextManager.GetText("ac_reward_self_info_3"), GetACRankKoReward());

@@ -118,18 +118,15 @@ public class FactionBattleTeamApplyPage : MonoBehaviour
 
             // The revive button is set the same for every row; the revived mark is the row's own
             // member's.
-            foreach (var pos in FactionBattleUI.FBMyInfo.members)
+            if (FactionBattleUI.instance.FctBattleMap.GetMapCell(FactionBattleUI.FBMyInfo.sitePosX, FactionBattleUI.FBMyInfo.sitePosY).strongholdType == 3)
             {
-                if (FactionBattleUI.instance.FctBattleMap.GetMapCell(FactionBattleUI.FBMyInfo.sitePosX, FactionBattleUI.FBMyInfo.sitePosY).strongholdType == 3)
-                {
-                    applyItem.buttonRevive.SetActive(true);
-                }
-                else
-                {
-                    applyItem.buttonRevive.SetActive(false);
-                }
-                applyItem.Revived = member.revive;
+                applyItem.buttonRevive.SetActive(true);
             }
+            else
+            {
+                applyItem.buttonRevive.SetActive(false);
+            }
+            applyItem.Revived = member.revive;
 
 			applyItem.ShowAgree(false);
 			applyItem.headMask.SetActive(!member.alive);

@@ -133,15 +133,25 @@ public class RandomEventTigerMachine : MonoBehaviour
         slotEndRolls = new bool[slotScrollViews.Length];
         starVFX.SetActive(false);
 
+        // A second Init returns the nodes of the first to the pool before the reels are built.
+        RecycleAllItem();
         GenerateItem();
 
         // When the city level changes, the reel contents change, so all nodes are returned to the
-        // pool and the reels are rebuilt.
-        City.Instance.Event_LevelChanged += () =>
-        {
-            RecycleAllItem();
-            GenerateItem();
-        };
+        // pool and the reels are rebuilt. The handler is held once however often Init runs.
+        City.Instance.Event_LevelChanged -= CityLevelChanged;
+        City.Instance.Event_LevelChanged += CityLevelChanged;
+    }
+
+    private void CityLevelChanged()
+    {
+        RecycleAllItem();
+        GenerateItem();
+    }
+
+    void OnDestroy()
+    {
+        City.Instance.Event_LevelChanged -= CityLevelChanged;
     }
 
     private void RecycleAllItem()
@@ -390,6 +400,7 @@ public class RandomEventTigerMachine : MonoBehaviour
                 if (tweenScale != null)
                 {
                     DestroyImmediate(tweenScale);
+                    slotItems[gridIndex][order].transform.localScale = Vector3.one;
                 }
                 ++gridIndex;
             }

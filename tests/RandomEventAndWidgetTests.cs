@@ -64,10 +64,13 @@ public class RandomEventAndWidgetTests
 
     // Fast mode: each reel stops after 0.3 of the run time plus half a second per reel before it;
     // the ease-out stop passes 4 rows, so a result near the end wraps to the top (KillRobber, 7).
+    // The machine is set up twice, as a reused one is, and its reels still hold each row once.
     [Fact]
     public void FastModeShortensTheSpinAndEachReelLandsOnItsRow()
     {
         RandomEventTigerMachine m = Machine();
+        m.Init();
+        Assert.Equal(8, Rows(m, 2).Length);
         int rollEnds = 0;
         m.Event_RollEnd += () => rollEnds++;
         m.SetFastRollMode(true);
