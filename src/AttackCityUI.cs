@@ -1245,8 +1245,8 @@ public class AttackCityUI : BaseUI
             {
                 // If the final recorded round is the last round of the siege, both armies are
                 // hidden. Otherwise only the side that lost that round is hidden.
-                bool winnerIsAttackerLastRound = acProgressDatas[acProgressDatas.Count - 1].roundId == CitySummary.Instance.totalPKRound;
-                if (winnerIsAttackerLastRound)
+                bool reachedLastRound = acProgressDatas[acProgressDatas.Count - 1].roundId == CitySummary.Instance.totalPKRound;
+                if (reachedLastRound)
                 {
                     defenceArmy.SetActive(false);
                     attackArmy.SetActive(false);
@@ -1722,10 +1722,10 @@ public class AttackCityUI : BaseUI
         Debug.Log(String.Format("AcRecallTroopFinish --------------- with code:{0} data:{1}", code, data));
         if (NetworkManager.CODE_OK == code)
         {
-            var arystrList = data["armys"] as JsonArray;
-            foreach (JsonObject aryobj in arystrList)
+            var armyList = data["armys"] as JsonArray;
+            foreach (JsonObject army in armyList)
             {
-                GameSystem.Soldiers[(SoldierId)Convert.ToInt32(aryobj["sid"])].PopulationCount += Convert.ToInt32(aryobj["num"]);
+                GameSystem.Soldiers[(SoldierId)Convert.ToInt32(army["sid"])].PopulationCount += Convert.ToInt32(army["num"]);
             }
 
             var heroIdList = data["heros"] as JsonArray;
@@ -2369,8 +2369,8 @@ public class AttackCityUI : BaseUI
                 GameSystem.Soldiers[(SoldierId)Convert.ToInt32(troop["sid"])].AttackCityPreparedSoldierStorage.SetHerosToList(heroDatas);
             }
 
-            JsonObject ressArray = data["resource"] as JsonObject;
-            foreach (KeyValuePair<string, object> entry in ressArray)
+            JsonObject resourceCounts = data["resource"] as JsonObject;
+            foreach (KeyValuePair<string, object> entry in resourceCounts)
             {
                 GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(entry.Key), Convert.ToInt32(entry.Value));
             }
@@ -2549,11 +2549,11 @@ public class AttackCityUI : BaseUI
 
     public void AdjustPosOnClick(AttackCityArmyItem item)
     {
-        foreach (AttackCityArmyItem item2 in defenceArmyItems.Values)
+        foreach (AttackCityArmyItem otherItem in defenceArmyItems.Values)
         {
-            if (item2 != item)
+            if (otherItem != item)
             {
-                item2.SetAdjustPosButtonState(false);
+                otherItem.SetAdjustPosButtonState(false);
             }
         }
         chosenArmyItem = item;
@@ -2967,32 +2967,32 @@ public class AttackCityUI : BaseUI
     }
 
     /// <summary>
-    /// Any button number other than 1 to 5 leaves gg at 0, and no transfer is sent.
+    /// Any button number other than 1 to 5 leaves gateId at 0, and no transfer is sent.
     /// </summary>
     public void AdjustArmyPosCallback(int btnId)
     {
-        GateId gg = 0;
+        GateId gateId = 0;
         switch (btnId)
         {
             case 1:
-                gg = GateId.NorthGate;
+                gateId = GateId.NorthGate;
                 break;
             case 2:
-                gg = GateId.WestGate;
+                gateId = GateId.WestGate;
                 break;
             case 3:
-                gg = GateId.InnerCity;
+                gateId = GateId.InnerCity;
                 break;
             case 4:
-                gg = GateId.SouthGate;
+                gateId = GateId.SouthGate;
                 break;
             case 5:
-                gg = GateId.EastGate;
+                gateId = GateId.EastGate;
                 break;
         }
-        if ((int)gg != 0)
+        if (gateId != 0)
         {
-            NetworkManager.ACTroopTransfer(chosenTroopId, (int)gg, ACTroopTransferFinish);
+            NetworkManager.ACTroopTransfer(chosenTroopId, (int)gateId, ACTroopTransferFinish);
         }
     }
 
@@ -3118,17 +3118,17 @@ public class AttackCityUI : BaseUI
 
             // A winuid of 0 means no final-blow winner, and the remaining kill fields are left
             // unchanged.
-            JsonObject oKdata = data["kill"] as JsonObject;
+            JsonObject koData = data["kill"] as JsonObject;
             ACRankingData koRankingData  = UISystem.Instance.rankingUI.KoRankingData;
-            koRankingData.koUid = Convert.ToInt32(oKdata["winuid"]);
-            if (Convert.ToInt32(oKdata["winuid"]) != 0)
+            koRankingData.koUid = Convert.ToInt32(koData["winuid"]);
+            if (Convert.ToInt32(koData["winuid"]) != 0)
             {
-                koRankingData.nkill = Convert.ToInt32(oKdata["nkill"]);
-                koRankingData.playerId = Convert.ToInt32(oKdata["uid"]);
-                koRankingData.playerName = oKdata["nick"].ToString();
-                koRankingData.playerIcon = Convert.ToInt32(oKdata["icon"]);
-                koRankingData.serverid = Convert.ToInt32(oKdata["serverid"]);
-                koRankingData.teamid = Convert.ToInt32(oKdata["teamid"]);
+                koRankingData.nkill = Convert.ToInt32(koData["nkill"]);
+                koRankingData.playerId = Convert.ToInt32(koData["uid"]);
+                koRankingData.playerName = koData["nick"].ToString();
+                koRankingData.playerIcon = Convert.ToInt32(koData["icon"]);
+                koRankingData.serverid = Convert.ToInt32(koData["serverid"]);
+                koRankingData.teamid = Convert.ToInt32(koData["teamid"]);
             }
 
             JsonObject selfDatas = data["self"] as JsonObject;

@@ -65,11 +65,11 @@ public class CondiEquipmentProducer
         if (equipment.ResourceData.ConsumeResourceList.Count <= 0) {
             return;
         }
-        EquipmentToEquipmentCount resourceToResourceCount = new EquipmentToEquipmentCount();
-        resourceToResourceCount.equipmentId = equipment.Id;
-        resourceToResourceCount.condiProducedCount = 0;
-        resourceToResourceCount.ownedCount = equipment.ResourceCount;
-        this.condiEquipmentList.Add(resourceToResourceCount);
+        EquipmentToEquipmentCount equipmentCount = new EquipmentToEquipmentCount();
+        equipmentCount.equipmentId = equipment.Id;
+        equipmentCount.condiProducedCount = 0;
+        equipmentCount.ownedCount = equipment.ResourceCount;
+        this.condiEquipmentList.Add(equipmentCount);
         // Rates of items that share a resource are summed, so one batch step costs the combined
         // recipe of all taken items.
         for (int i = 0; i < equipment.ResourceData.ConsumeResourceList.Count; i++) {

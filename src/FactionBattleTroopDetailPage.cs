@@ -81,16 +81,16 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
     public void RefreshTroop(JsonArray troopDatas)
     {
         // pass1: recycle
-        foreach (ArmySimpleInfoItem detailSoldierItemListTemp in heroDetailItemList)
+        foreach (ArmySimpleInfoItem item in heroDetailItemList)
         {
-            recycledHeroItemQueue.Enqueue(detailSoldierItemListTemp);
-            detailSoldierItemListTemp.transform.parent = recycle;
+            recycledHeroItemQueue.Enqueue(item);
+            item.transform.parent = recycle;
         }
-        foreach (ArmySimpleInfoItem detailSoldierItemListTemp in soldierDetailItemList)
+        foreach (ArmySimpleInfoItem item in soldierDetailItemList)
         {
-            recycledSoldierItemQueue.Enqueue(detailSoldierItemListTemp);
-            detailSoldierItemListTemp.subItemTable.Reposition();
-            detailSoldierItemListTemp.transform.parent = recycle;
+            recycledSoldierItemQueue.Enqueue(item);
+            item.subItemTable.Reposition();
+            item.transform.parent = recycle;
         }
 
         // pass2: clear 

@@ -205,8 +205,8 @@ public class RandomEventItem : MonoBehaviour
 						int robberCount = UISystem.Instance.cityUI.RobberCount - (Robber.hasBoss ? 1 : 0);
 						if (robberCount > 0)
 						{
-							int rIndexkillRobber = RandomTool.IntRange(1, Constant.LOC_EVENT_KILL_ROBBER_MAX_NUMBER);
-							eventLabel.text = LocalizationTool.GetText(string.Format("event_knighterrant_{0}", rIndexkillRobber));
+							int rIndexKillRobber = RandomTool.IntRange(1, Constant.LOC_EVENT_KILL_ROBBER_MAX_NUMBER);
+							eventLabel.text = LocalizationTool.GetText(string.Format("event_knighterrant_{0}", rIndexKillRobber));
 						}
 						else
 						{
@@ -254,12 +254,12 @@ public class RandomEventItem : MonoBehaviour
 					resourceSprite.MakePixelPerfect();
 
 					//资源名称
-					string resourceNamegGetProp = randomEvent.prop.NameText;
+					string propName = randomEvent.prop.NameText;
 					int rIndexGetProp = RandomTool.IntRange(1,
 						Constant.LOC_EVENT_PROP_GET_MAX_NUMBER);
 					eventLabel.text = string.Format(LocalizationTool.GetText(string.Format(
 							"event_prop_get_{0}", rIndexGetProp)),
-						resourceNamegGetProp, randomEvent.itemAddCount);
+						propName, randomEvent.itemAddCount);
                     break;
 			    }
                 case RandomEventType.SecretShopShow:

@@ -270,15 +270,15 @@ public class RandomEventTigerMachine : MonoBehaviour
             }
         }
 
-        int test = 0;
+        int gridIndex = 0;
         foreach (UIGrid grid in slotGrids)
         {
             grid.Reposition();
-            slotScrollViews[test].panel.Invalidate(true);
-            slotScrollViews[test].InvalidateBounds();
-            slotScrollViews[test].ResetPosition();
+            slotScrollViews[gridIndex].panel.Invalidate(true);
+            slotScrollViews[gridIndex].InvalidateBounds();
+            slotScrollViews[gridIndex].ResetPosition();
             grid.GetComponent<UIWrapContent>().SortAlphabetically();
-            test++;
+            gridIndex++;
         }
     }
 
@@ -354,9 +354,9 @@ public class RandomEventTigerMachine : MonoBehaviour
 
         float tweenValue = (UITweener.current as TweenValue).value;
 
-        float cV = tweenValue - slotMoveRelatives[gridIndex];
+        float moveDelta = tweenValue - slotMoveRelatives[gridIndex];
         slotMoveRelatives[gridIndex] = tweenValue;
-        slotScrollViews[gridIndex].MoveRelative(new Vector3(0, cV, 0));
+        slotScrollViews[gridIndex].MoveRelative(new Vector3(0, moveDelta, 0));
     }
 
     void OnTweenValueFinished()
