@@ -296,7 +296,7 @@ public class AttackCityArmyItem : MonoBehaviour
     /// </summary>
     public string ExpectArriveTime(int useSpeedUpItemCount, out bool arrived)
     {
-        PropData itemSpeed = DataManager.GetPropData(1006);
+        PropData itemSpeed = DataManager.GetPropData((int)PropId.MovingAccelerationProp);
         
         long timeSpan = arriveTimeStamp - (long)(GameSystem.GetCurrentServerTime() * 1000) - itemSpeed.Value * useSpeedUpItemCount * 1000;
         if(timeSpan > 0)

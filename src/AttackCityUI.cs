@@ -420,11 +420,11 @@ public class AttackCityUI : BaseUI
         {
             if (warMaskSmoke.isPlaying == false)
             {
-                warMaskSmoke.GetComponent<ParticleSystem>().Play();
+                warMaskSmoke.Play();
             }
             if (warThrows.isPlaying == false)
             {
-                warThrows.GetComponent<ParticleSystem>().Play();
+                warThrows.Play();
             }
 
             warVFXStart = true;
@@ -1282,15 +1282,15 @@ public class AttackCityUI : BaseUI
             if (isFirstBattle)
             {
                 isFirstBattle = false;
-                int soldierId = GOLib.Tool.RandomTool.IntRange(2001, 2005);
+                int soldierId = RandomTool.IntRange(2001, 2005);
                 InitArmy(true, (SoldierId)soldierId);
-                soldierId = GOLib.Tool.RandomTool.IntRange(2001, 2005);
+                soldierId = RandomTool.IntRange(2001, 2005);
                 InitArmy(false, (SoldierId)soldierId);
             }
             else
             {
                 bool attackWin = acProgressDatas[acPlayIndex - 1].atkIsWin;
-                int soldierId = GOLib.Tool.RandomTool.IntRange(2001, 2005);
+                int soldierId = RandomTool.IntRange(2001, 2005);
                 InitArmy(attackWin, (SoldierId)soldierId);
             }
             SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_battle1_2);
@@ -2013,7 +2013,7 @@ public class AttackCityUI : BaseUI
         else if (code == 501)
         {
             long tNeedMore = Convert.ToInt32(data["tNeedMore"]);
-            PropData propData = DataManager.GetPropData(1006);
+            PropData propData = DataManager.GetPropData((int)PropId.MovingAccelerationProp);
             needMarchTokenCount = (int)(tNeedMore / (propData.Value * 1000)) + 1;
             if (needMarchTokenCount <= GameSystem.Props[PropId.MovingAccelerationProp].PropCount)
             {
@@ -2582,7 +2582,7 @@ public class AttackCityUI : BaseUI
             SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_soldier_confirm);
             if (speedUpDialog.useCount > 0)
             {
-                NetworkManager.UseMarchOrder(ChosenSpeedUpTroopId, 1006, speedUpDialog.useCount, UseMarchOrderFinish);
+                NetworkManager.UseMarchOrder(ChosenSpeedUpTroopId, (int)PropId.MovingAccelerationProp, speedUpDialog.useCount, UseMarchOrderFinish);
             }
         }
     }
@@ -2669,10 +2669,8 @@ public class AttackCityUI : BaseUI
 
         towerValueLabel.text = LocalizationTool.GetText("defender_attack") + "0%";
         wallValueLabel.text = LocalizationTool.GetText("defender_defence") + "0%";
-        List<Soldier> list = null;
-        List<int> posList = null;
-        list = GameSystem.ConstructSolderList(troopDatas, (int)DataConst.ACROLE.ATTACK);
-        posList = GameSystem.ConstructSolderPosList(troopDatas);
+        List<Soldier> list = GameSystem.ConstructSolderList(troopDatas, (int)DataConst.ACROLE.ATTACK);
+        List<int> posList = GameSystem.ConstructSolderPosList(troopDatas);
         // Another player's troop shows the server-sent force. The player's own troop has its force
         // recomputed from the detail data.
         if (checkDetailArmyItem.IsSendArmy)
@@ -3138,21 +3136,19 @@ public class AttackCityUI : BaseUI
 
             RefreshRankRewardGainButton();
 
+            selfRankInfo1.gameObject.SetActive(true);
+            selfRankInfo2.gameObject.SetActive(true);
+            selfRankInfo3.gameObject.SetActive(true);
+            selfRankInfo1.text = string.Format(TextManager.GetText("ac_reward_self_info_1"), selfRankData.kill, selfRankData.rank);
+            selfRankInfo2.text = string.Format(TextManager.GetText("ac_reward_self_info_2"), selfRankData.kill, GetACRankReward(selfRankData.rank));
+            if (koRankingData.koUid != 0 && koRankingData.playerId == Player.UID)
             {
-                selfRankInfo1.gameObject.SetActive(true);
-                selfRankInfo2.gameObject.SetActive(true);
                 selfRankInfo3.gameObject.SetActive(true);
-                selfRankInfo1.text = string.Format(TextManager.GetText("ac_reward_self_info_1"), selfRankData.kill, selfRankData.rank);
-                selfRankInfo2.text = string.Format(TextManager.GetText("ac_reward_self_info_2"), selfRankData.kill, GetACRankReward(selfRankData.rank));
-                if (koRankingData.koUid != 0 && koRankingData.playerId == Player.UID)
-                {
-                    selfRankInfo3.gameObject.SetActive(true);
-                    selfRankInfo3.text = string.Format(TextManager.GetText("ac_reward_self_info_3"), GetACRankKoReward());
-                }
-                else
-                {
-                    selfRankInfo3.gameObject.SetActive(false);
-                }
+                selfRankInfo3.text = string.Format(TextManager.GetText("ac_reward_self_info_3"), GetACRankKoReward());
+            }
+            else
+            {
+                selfRankInfo3.gameObject.SetActive(false);
             }
             
             
@@ -3203,7 +3199,7 @@ public class AttackCityUI : BaseUI
     public void AcRankRewardFinish(JsonObject data)
     {
         int code = Convert.ToInt32(data["code"]);
-        Debug.Log(String.Format("AcRankDataFinish --------------- with code:{0} data:{1}", code, data));
+        Debug.Log(String.Format("AcRankRewardFinish --------------- with code:{0} data:{1}", code, data));
         if (NetworkManager.CODE_OK == code)
         {
             var reward = data["reward"] as JsonObject;

@@ -80,7 +80,6 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
 
     public void RefreshTroop(JsonArray troopDatas)
     {
-        // pass1: recycle
         foreach (ArmySimpleInfoItem item in heroDetailItemList)
         {
             recycledHeroItemQueue.Enqueue(item);
@@ -93,18 +92,13 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
             item.transform.parent = recycle;
         }
 
-        // pass2: clear 
         soldierDetailItemList.Clear();
         heroDetailItemList.Clear();
 
-        // pass3: sort
-        List<Soldier> soldierList = new List<Soldier>();
-        List<int> posList = new List<int>();
-
         // soldierList and posList are read index by index, so posList must have at least as many
         // entries as soldierList.
-        soldierList = GameSystem.ConstructSolderList(troopDatas, (int)BattleType.Store);
-        posList = GameSystem.ConstructSolderPosList(troopDatas);
+        List<Soldier> soldierList = GameSystem.ConstructSolderList(troopDatas, (int)BattleType.Store);
+        List<int> posList = GameSystem.ConstructSolderPosList(troopDatas);
 
         if (FactionBattleUI.CurrentPhase != FactionBattlePhase.Join)
         {
@@ -112,7 +106,6 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
             fightingForceLabel.text = GameSystem.CalculateArmyFightingForce(newSoldierList, (int)BattleType.Store).ToString();
         }
 
-        // pass4: add item
         for (int i = 0; i < soldierList.Count; i++)
         {
             Soldier soldierTemp = soldierList[i];
@@ -123,7 +116,6 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
             }
         }
 
-        // pass5: reposition
         StartCoroutine(RepositionItemPrior1());
     }
 
@@ -233,9 +225,9 @@ public class FactionBattleTroopDetailPage : MonoBehaviour
         {   
             // In other modes the uid has the form "prefix_id", and only the part after the first
             // underscore is sent as the player id. If there is no underscore, nothing is sent.
-            if (uid.ToString().Split('_').Length > 1 && uid.ToString().Split('_')[1] != null)
+            if (uid.Split('_').Length > 1 && uid.Split('_')[1] != null)
             {
-                NetworkManager.GetPlayerInfo(Convert.ToInt32(uid.ToString().Split('_')[1]), serverId, GetPlayerInfoCallback);
+                NetworkManager.GetPlayerInfo(Convert.ToInt32(uid.Split('_')[1]), serverId, GetPlayerInfoCallback);
 
             }
         }

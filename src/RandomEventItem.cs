@@ -1,6 +1,5 @@
 using UnityEngine;
 using GOLib.Tool;
-// LuaFramework
 using LuaFramework;
 using SLGSanGuo.DataClass;
 

@@ -87,7 +87,7 @@ public class RandomEventTigerMachine : MonoBehaviour
                 float stopTimeRate = basicStopTime * (1 + slotSpeedFactor * i);
                 // Counts how many rows the ease-out stop will still pass. For example, speed -30,
                 // stop time 0.5 and node size 100 give |-30*30*0.5/100| = 4 rows.
-                int rollWayItemCount = (int)Mathf.Abs((basicScrollSpeedNew * 30 * stopTimeRate / nodeSize));
+                int rollWayItemCount = (int)Mathf.Abs(basicScrollSpeedNew * 30 * stopTimeRate / nodeSize);
                 //修正出现的位置
                 int resultIndex = resultEndPosIndex + rollWayItemCount;
                 resultIndex %= resourceOrderDict.Count;
